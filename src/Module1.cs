@@ -40,10 +40,10 @@ internal partial class Module1
     internal static uint __exit_list_size_app_domain;
 
     [FixedAddressValueType]
-    internal static unsafe delegate*<void>* __onexitbegin_app_domain;
+    internal static unsafe void** __onexitbegin_app_domain;
 
     [FixedAddressValueType]
-    internal static unsafe delegate*<void>* __onexitend_app_domain;
+    internal static unsafe void** __onexitend_app_domain;
 
     [FixedAddressValueType]
     internal static unsafe void* gcHandleCookie;
@@ -85,7 +85,7 @@ internal partial class Module1
     [DllImport("msvcr100.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged)]
-    public static extern void LogFailure(string str, Exception ex);
+    public static extern void LogFailure(string str, [MarshalAs(UnmanagedType.IUnknown)] Exception ex);
 
     [DllImport("msvcr100.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
@@ -100,7 +100,7 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [DllImport("msvcr100.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    public static extern void ChainException(Exception innerException, Exception super);
+    public static extern void ChainException([MarshalAs(UnmanagedType.IUnknown)] Exception innerException, [MarshalAs(UnmanagedType.IUnknown)] Exception super);
 
     [DllImport("msvcr100.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -213,14 +213,17 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe void _CxxThrowException(void* pExceptionObject, _s__ThrowInfo* pThrowInfo);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void TerminateDebugEntity(s_DebugEntity* pDebugEntity);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe CqhHardware* CreateHardwareHandle(CqhHardware* _Myself);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void DestroyHardwareHandle(CqhHardware* _Myself);
@@ -245,6 +248,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint GetDeviceCount(CqhHardware* _Myself, uint eDeviceID);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe e_QSR_RESULT PostHardwareMessage(CqhHardware* _Myself, CqhHardware.Message* pCqhMessage);
@@ -273,6 +277,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe e_QSR_RESULT SetDeviceOption(CqhHardware* _Myself, uint nDeviceID, uint eCommand, uint nContextID);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void NotifyResult(CqhHardware* _Myself, e_QSR_RESULT eResult, uint nContextID);
@@ -385,6 +390,7 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void NotifyExtendedBlockResult(CqhHardware* _HwBase, uint nRemoteCallbackID, uint nDeviceID, void* pExtra, uint nDataSize);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void NotifyRawData(CqhHardware* _HwBase, void* pData, uint nDataSize);
@@ -517,10 +523,12 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int TerminateThread(void* hThread, uint dwExitCode);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void InitializeDebugEntity(s_DebugStream* pStream, s_DebugEntity* pDebugEntity, uint eLevel, void* pTheObjectPtr, sbyte* pFileName);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe CqhEventDeviceActivity* CreateDeviceActivityEvent(CqhEventDeviceActivity* _Myself, CqhHardware* _pSource, s_QS_Time* pQsTime, uint _nDeviceID);
@@ -530,6 +538,7 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     public static extern unsafe int __CxxRegisterExceptionObject(void* _ExcPtr, void* _RegistrationNode);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe e_QSR_RESULT GetLocalQS_Time(s_QS_Time* pCurrentTime);
@@ -552,6 +561,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint GetDeviceId(CqhDevice* _Myself);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern ulong QSR_GetTickCount();
@@ -592,18 +602,22 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void SetCameraTime(CqhCamera* _Myself, s_QS_Time* pQsTime);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe CqhCamera* InitializeCamera(CqhCamera* _Myself, CqhHardware* pCqhHardware, e_QS_ActivityState eBootState, uint nDeviceID, sbyte* pName, s_DebugEntity* pParentDebugEntity);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void ShutdownCamera(CqhCamera* _Myself);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void NotifyCameraStarted(CqhCamera* _Myself, e_QSR_RESULT eResult, uint nContextID, s_QSD_MoreInfoStartCamera* pMoreInfo);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void NotifyCameraStopped(CqhCamera* _Myself, e_QSR_RESULT eResult, uint nContextID);
@@ -644,6 +658,7 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void NotifyCameraReset(CqhCamera* _Myself, e_QSR_RESULT eResult, uint nContextID);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void NotifyCameraFailed(CqhCamera* _Myself, e_QSR_RESULT eResult, uint nContextID);
@@ -656,10 +671,12 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void SetCameraWindow(CqhCamera* _Myself, s_QS_WinRect* sSourceWindowToZoom, s_QS_WinRect* sDeviceWindow);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void WriteBitstreamBytes(CMemoryBitstream* _Myself, byte* pBytes, uint uiNumBytes);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe uint ReadBitstreamBits(CMemoryBitstream* _Myself, uint uiNumBits);
@@ -740,10 +757,12 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe CqhRTSPClientOverUDPM* InitializeRtspOverUdpMulticast(CqhRTSPClientOverUDPM* _Myself, byte* pPeerIPAddress, s_DebugEntity* pStatsDebugEntity, ushort usPortPair, e_QS_FrameFormat eTypeOfFrames);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe e_QSR_RESULT RegisterEventHandler(CqhHardware* _Myself, IEventHandler* pEventHandler, void* hEvent, CqhHardware.EventHandlerPriorities ePriority);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe e_QSR_RESULT UnregisterEventHandler(CqhHardware* _Myself, IEventHandler* pEventHandler, void* hEvent);
@@ -858,10 +877,12 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     public static extern unsafe bool ParseSequenceParameterSetFromPacket(byte* pSpsPacket, uint nSizeBuffer, s_SequenceParameterSet* pSPS);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void NotifySensorStatus(CqhSensor* _Myself, e_QSD_SensorStatus eSensorStatus, s_QS_Time* pQsTime, uint nContextID);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe CqhSensor* InitializeSensor(CqhSensor* _Myself, CqhHardware* pCqhHardware, e_QS_ActivityState eBootState, uint nDeviceID, sbyte* pName, s_DebugEntity* pParentDebugEntity);
@@ -878,10 +899,12 @@ internal partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void NotifySensorStopped(CqhSensor* _Myself, e_QSR_RESULT eResult, uint nContextID);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [SuppressUnmanagedCodeSecurity]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     public static extern unsafe void DigestCalcHA1(sbyte* pszAlg, sbyte* pszUserName, sbyte* pszRealm, sbyte* pszPassword, sbyte* pszNonce, sbyte* pszCNonce, sbyte* pszHA1);
 
+    [DllImport("qshost.dll", CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void DigestCalcResponse(sbyte* pszHA1, sbyte* pszNonce, sbyte* pszNonceCount, sbyte* pszCNonce, sbyte* pszQop, sbyte* pszMethod, sbyte* pszDigestUri, sbyte* pszHEntity, sbyte* pszResponse);
@@ -1177,7 +1200,7 @@ internal partial class Module1
             // The exit list starts as 128 bytes of 32 four-byte entries, with begin equal to end,
             // and the pointer is stored encoded.
             IntPtr intPtr = Marshal.AllocHGlobal(128);
-            __onexitbegin_m = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+            __onexitbegin_m = (void**)_encode_pointer(intPtr.ToPointer());
             __onexitend_m = __onexitbegin_m;
             __exit_list_size = 32u;
             result = 1;
@@ -1192,7 +1215,7 @@ internal partial class Module1
         if (TryAcquireModuleCookie() == flag)
         {
             IntPtr intPtr = Marshal.AllocHGlobal(128);
-            __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+            __onexitbegin_app_domain = (void**)_encode_pointer(intPtr.ToPointer());
             __onexitend_app_domain = __onexitbegin_app_domain;
             __exit_list_size_app_domain = 32u;
         }
@@ -1342,7 +1365,7 @@ internal partial class Module1
     {
         // The start is reported as unsupported through the completion callback, and the call
         // itself returns OK. Callers learn the outcome only from that notification.
-        CompleteStartVideo(_Me, e_QSR_RESULT.QS_RESULT_ERR_SUBSYSTEM_UNSUPPORTED, nContextID);
+        NotifyResult((CqhHardware*)_Me, e_QSR_RESULT.QS_RESULT_ERR_SUBSYSTEM_UNSUPPORTED, nContextID);
         return e_QSR_RESULT.QS_RESULT_OK;
     }
 
