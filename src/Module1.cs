@@ -1664,7 +1664,7 @@ internal partial class Module1
             return -5;
         }
         // This maps the range -128..127 onto 0..5 in steps of 51. For example, -128 gives 0, 0
-        // gives 2 and 127 gives 4. The exact value -128 is handled on its own and returns -5
+        // gives 2 and 127 gives 5. The exact value -128 is handled on its own and returns -5
         // instead of 0.
         return (nValue + 128) / 51;
     }
