@@ -12,7 +12,7 @@ internal static unsafe class HostExample
     private static extern int StandIn_TakeRecords(StringBuilder buffer, int size);
 
     [DllImport("qshost.dll")]
-    private static extern int StandIn_RunUnloadHandler();
+    private static extern IntPtr StandIn_TakeUnloadHandler();
 
     private static void PrintHostRecords()
     {
@@ -46,10 +46,104 @@ internal static unsafe class HostExample
         if (result == e_QSR_RESULT.QS_RESULT_OK)
         {
             PrintCapabilities(client);
+            RunPtz(camera, args.Length > 4 ? args[4] : null);
+            RunHostRequests(hardware, client, args[2], args[3]);
+            RunEvents(hardware, camera);
+            RunQueues(hardware);
         }
+        Console.WriteLine("unloading the driver");
         Module1.ShutdownVivotekHardware(hardware);
+        // As the runtime does on unload: the handler that the driver registered at its start.
+        ((EventHandler)Marshal.GetDelegateForFunctionPointer(StandIn_TakeUnloadHandler(), typeof(EventHandler)))(null, EventArgs.Empty);
+        Console.WriteLine($"exit lists run: module cookie {(Module1.HasModuleCookie() ? "still held" : "released")}, per-process state {(Module1.isPerProcessInitialized ? "kept" : "cleared")}");
         PrintHostRecords();
         return result == e_QSR_RESULT.QS_RESULT_OK ? 0 : 1;
+    }
+
+    // The stream's start completion starts the camera's PTZ thread; the host's PTZ requests (an
+    // action code and a speed) reach the camera through it; the stop completion ends the thread.
+    private static void RunPtz(CqhVivotekCamera* camera, string cameraLog)
+    {
+        Console.WriteLine("PTZ: camera started, left at speed 80 for 2 s, stop, zoom in, stop, camera stopped");
+        Module1.OnVivotekCameraStarted(camera, e_QSR_RESULT.QS_RESULT_OK, 1u, null);
+        // The PTZ loop starts idle, clearing any request made before it runs.
+        System.Threading.Thread.Sleep(200);
+        foreach (uint action in new uint[] { 1000, 1019, 1010, 1019 })
+        {
+            Module1.VivotekCameraPtzCommand(camera, action, 80u);
+            System.Threading.Thread.Sleep(action == 1000 ? 2000 : 1100);
+        }
+        Module1.OnVivotekCameraStopped(camera, e_QSR_RESULT.QS_RESULT_OK, 2u);
+        PrintHostRecords();
+        if (cameraLog != null)
+        {
+            foreach (string request in File.ReadAllLines(cameraLog))
+            {
+                Console.WriteLine("  camera got: camctrl.cgi?" + request);
+            }
+        }
+    }
+
+    private static void RunHostRequests(CqhVivotek* hardware, CqhVivotekHttpClient* client, string user, string password)
+    {
+        Console.WriteLine($"start video request: returns {Module1.VivotekStartVideo(hardware, 0u, 42u)}");
+        PrintHostRecords();
+        Console.WriteLine($"set relay request: returns {Module1.VivotekSetRelay(hardware, 0u, default, 0u, 43u)}");
+        CqhVivotekAuthorizedTunnel* tunnel = Module1.AllocateZeroed<CqhVivotekAuthorizedTunnel>();
+        string challenge = "Digest realm=\"camera\", nonce=\"5f2a9c0e\", qop=\"auth\"";
+        foreach (string mode in new[] { "Basic", Module1.GetRtspAuthMode(client) })
+        {
+            Module1.InitializeVivotekAuthorizedTunnel(tunnel, mode, challenge, "rtsp://127.0.0.1/live.sdp");
+            Console.Write($"{mode} tunnel header: " + Module1.BuildAuthorizationHeader(tunnel, Ansi("DESCRIBE"), Ansi(user), Ansi(password)));
+        }
+        Module1.delete(tunnel);
+    }
+
+    // An application-data packet and an event message of the example's own, and the MPEG camera's
+    // watchdog, which reports a stall after 500 ticks without a frame.
+    private static void RunEvents(CqhVivotek* hardware, CqhVivotekCamera* camera)
+    {
+        byte[] packet = new byte[28];
+        packet[19] = 2;
+        byte[] payload = { 0x03, (byte)'d', (byte)'i', (byte)'0', 0x81, 0x02, (byte)'o', (byte)'k' };
+        Array.Copy(payload, 0, packet, 20, payload.Length);
+        Console.WriteLine("application data: " + BitConverter.ToString(packet));
+        Module1.ParseApplicationData(camera, packet);
+        CqhVivotekSensor* sensor = *(CqhVivotekSensor**)((nint)hardware + 1236);
+        CqhVivotekEventsManager* events = Module1.InitializeVivotekEventsManager(Module1.AllocateZeroed<CqhVivotekEventsManager>(), sensor, camera, 2, new MemoryStream());
+        Console.WriteLine("event message: di1=1, motion0=1");
+        Module1.DispatchEventData(events, "di1=1\nmotion0=1\n");
+        PrintHostRecords();
+        Console.WriteLine("MPEG camera watchdog: no frames for 0.8 s");
+        CqhVivotekMpegCamera* mpeg = Module1.InitializeVivotekMpegCamera(Module1.AllocateZeroed<CqhVivotekMpegCamera>(), hardware, 2u);
+        Module1.RegisterMpegCameraEvent(mpeg);
+        System.Threading.Thread.Sleep(800);
+        Module1.DestroyMpegCamera(mpeg);
+        PrintHostRecords();
+    }
+
+    // The hardware's device queue, walked front to back, and an RTP packet queue.
+    private static void RunQueues(CqhVivotek* hardware)
+    {
+        std.DeviceList* list = (std.DeviceList*)((nint)(*(DeviceQueue**)((nint)hardware + 1232)) + 4);
+        std.DeviceList.Iterator device, end;
+        Module1.CopyListIteratorReverse(list, &end);
+        for (Module1.CopyListIterator(list, &device); Module1.ListIteratorNotEqual((std.DeviceList.ConstIterator*)&device, (std.DeviceList.ConstIterator*)&end); Module1.IncrementListIterator(&device))
+        {
+            Console.WriteLine($"device queue: device {*(uint*)((nint)(*Module1.GetListIteratorDevice(&device)) + 404)}");
+        }
+        RtpPacketQueue* queue = Module1.InitializeRtpPacketQueue(Module1.AllocateZeroed<RtpPacketQueue>());
+        CqhRTPPacket* packets = stackalloc CqhRTPPacket[3];
+        for (int i = 0; i < 3; i++)
+        {
+            Module1.PostRtpPacketToQueue(queue, packets + i);
+            Console.WriteLine($"RTP queue: posted packet {i}");
+        }
+        for (CqhRTPPacket* packet; (packet = Module1.PopRtpPacket(queue)) != null;)
+        {
+            Console.WriteLine($"RTP queue: popped packet {packet - packets}");
+        }
+        Module1.DestroyRtpPacketQueue(queue);
     }
 
     private static void PrintCapabilities(CqhVivotekHttpClient* client)
