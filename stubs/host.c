@@ -3,6 +3,7 @@
  * is recorded as one line that the host example prints and the tests read, through
  * StandIn_TakeRecords. A device base (camera, sensor) keeps its id at +404 and its hardware
  * at +408. */
+#define _GNU_SOURCE
 #include <pthread.h>
 #include <stdarg.h>
 #include <stdint.h>
@@ -154,47 +155,45 @@ int PostHardwareMessage(void *hardware, void *message)
 }
 
 /* The event loop: every 10 ms, each registered handler whose event is signalled is called
- * through the first slot of its vtable, with the event. */
+ * through the first slot of its vtable, with the event. It runs while a handler is registered. */
 typedef void (*handler_slot)(void *handler, void *event);
 typedef struct { void *handler, *event; } registration;
 static registration registrations[16];
-static pthread_mutex_t loop_lock;
-static pthread_once_t loop_once = PTHREAD_ONCE_INIT;
+static int registered, loop_running;
+static pthread_mutex_t loop_lock = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
 extern unsigned WaitForSingleObject(void *, unsigned);
 
 static void *event_loop(void *unused)
 {
-    for (;;) {
-        pthread_mutex_lock(&loop_lock);
+    pthread_mutex_lock(&loop_lock);
+    while (registered > 0) {
         for (int i = 0; i < 16; i++)
             if (registrations[i].handler && WaitForSingleObject(registrations[i].event, 0) == 0)
                 (**(handler_slot **)registrations[i].handler)(registrations[i].handler, registrations[i].event);
         pthread_mutex_unlock(&loop_lock);
         usleep(10000);
+        pthread_mutex_lock(&loop_lock);
     }
+    loop_running = 0;
+    pthread_mutex_unlock(&loop_lock);
     return NULL;
-}
-
-static void start_loop(void)
-{
-    pthread_mutexattr_t recursive;
-    pthread_mutexattr_init(&recursive);
-    pthread_mutexattr_settype(&recursive, PTHREAD_MUTEX_RECURSIVE);
-    pthread_mutex_init(&loop_lock, &recursive);
-    pthread_t thread;
-    pthread_create(&thread, NULL, event_loop, NULL);
-    pthread_detach(thread);
 }
 
 int RegisterEventHandler(void *hardware, void *handler, void *event, int priority)
 {
-    pthread_once(&loop_once, start_loop);
     pthread_mutex_lock(&loop_lock);
     int i = 0;
     while (i < 16 && registrations[i].handler)
         i++;
-    if (i < 16)
+    if (i < 16) {
         registrations[i] = (registration){ handler, event };
+        registered++;
+    }
+    if (i < 16 && !loop_running) {
+        pthread_t thread;
+        loop_running = pthread_create(&thread, NULL, event_loop, NULL) == 0;
+        pthread_detach(thread);
+    }
     pthread_mutex_unlock(&loop_lock);
     record("RegisterEventHandler");
     return i < 16 ? 0 : 4;
@@ -202,11 +201,12 @@ int RegisterEventHandler(void *hardware, void *handler, void *event, int priorit
 
 int UnregisterEventHandler(void *hardware, void *handler, void *event)
 {
-    pthread_once(&loop_once, start_loop);
     pthread_mutex_lock(&loop_lock);
     for (int i = 0; i < 16; i++)
-        if (registrations[i].handler == handler && registrations[i].event == event)
+        if (registrations[i].handler == handler && registrations[i].event == event) {
             registrations[i] = (registration){ NULL, NULL };
+            registered--;
+        }
     pthread_mutex_unlock(&loop_lock);
     record("UnregisterEventHandler");
     return 0;

@@ -19,7 +19,7 @@ internal sealed class CameraStandIn : IDisposable
     internal CameraStandIn(string parameters, string user = null, string password = null)
     {
         File.WriteAllText(ParamsFile, parameters);
-        string root = AppDomain.CurrentDomain.BaseDirectory;
+        string root = Path.GetDirectoryName(typeof(CameraStandIn).Assembly.Location);
         while (!File.Exists(Path.Combine(root, "stubs/camera.py")))
         {
             root = Path.GetDirectoryName(root.TrimEnd('/'));
