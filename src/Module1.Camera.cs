@@ -59,7 +59,6 @@ internal partial class Module1
     // The PTZ manager of a camera (+0): its mode at +2604 is the camera's PTZ state.
     internal static unsafe CqhVivotekPtzManager* InitializeVivotekPtzManager(CqhVivotekPtzManager* _Myself, CqhVivotekCamera* pCamera)
     {
-        memset(_Myself, 0, (uint)sizeof(CqhVivotekPtzManager));
         *(CqhVivotekCamera**)_Myself = pCamera;
         *(int*)((nint)_Myself + 2604) = (int)GetPtzState(*(CqhVivotekHttpClient**)((nint)pCamera + 656), 0);
         return _Myself;

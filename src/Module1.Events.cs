@@ -49,7 +49,6 @@ internal partial class Module1
 
     internal static unsafe CqhVivotekMpegCamera* InitializeVivotekMpegCamera(CqhVivotekMpegCamera* _Myself, CqhVivotek* pHardware, uint nDeviceID)
     {
-        memset(_Myself, 0, (uint)sizeof(CqhVivotekMpegCamera));
         InitializeCamera((CqhCamera*)_Myself, (CqhHardware*)pHardware, e_QS_ActivityState.QS_ACTIVITY_STOPPED, nDeviceID, null, (s_DebugEntity*)((nint)pHardware + 1168));
         if (MpegCameraEventHandlerVtable == null)
         {
@@ -83,7 +82,6 @@ internal partial class Module1
 
     internal static unsafe CqhVivotekSensor* InitializeVivotekSensor(CqhVivotekSensor* _Myself, CqhVivotek* pHardware, uint nDeviceID)
     {
-        memset(_Myself, 0, (uint)sizeof(CqhVivotekSensor));
         InitializeSensor((CqhSensor*)_Myself, (CqhHardware*)pHardware, e_QS_ActivityState.QS_ACTIVITY_STOPPED, nDeviceID, null, (s_DebugEntity*)((nint)pHardware + 1168));
         return _Myself;
     }

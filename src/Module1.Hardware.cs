@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 // The driver's start and end: the host creates the hardware for a camera and unloads it.
 internal partial class Module1
 {
+    // The driver's objects are made zeroed; their constructors set what is not zero.
     internal static unsafe T* AllocateZeroed<T>() where T : unmanaged
     {
         T* pObject = (T*)AllocateMemory((uint)sizeof(T));

@@ -7,7 +7,6 @@ internal partial class Module1
 {
     internal static unsafe e_QSR_RESULT InitializeVivotekHttpClient(CqhVivotekHttpClient* _Myself, sbyte* pAddress, ushort nPort, sbyte* pUserName, sbyte* pPassword, int nTimeout)
     {
-        memset(_Myself, 0, (uint)sizeof(CqhVivotekHttpClient));
         *(int*)((nint)_Myself + 4) = nPort;
         strcpy_s((sbyte*)((nint)_Myself + 8), 16u, pAddress);
         strcpy_s((sbyte*)((nint)_Myself + 24), 256u, pUserName);
