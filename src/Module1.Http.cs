@@ -21,17 +21,16 @@ internal partial class Module1
         ParseResolutions(_Myself, GetCameraParameter(_Myself, "capability_videoin_c0_resolution"));
         int.TryParse(GetCameraParameter(_Myself, "capability_naudioin"), out *(int*)((nint)_Myself + 628));
         *(ushort*)((nint)_Myself + 632) = (ushort)GetRtspPort(_Myself);
-        // The streams are counted first, then their definitions are read into an array of that size.
+        // Each stream's definitions are read once, into an array grown by one record a stream.
         s_VivotekRtspStreamDefinitions definitions;
-        int streams = 0;
-        while (GetStreamDefinitions(_Myself, streams, &definitions))
+        s_VivotekRtspStreamDefinitions* array = (s_VivotekRtspStreamDefinitions*)AllocateMemory(0u);
+        for (int streams = 0; GetStreamDefinitions(_Myself, streams, &definitions); streams++)
         {
-            streams++;
-        }
-        s_VivotekRtspStreamDefinitions* array = (s_VivotekRtspStreamDefinitions*)AllocateMemory((uint)(streams * sizeof(s_VivotekRtspStreamDefinitions)));
-        for (int i = 0; i < streams; i++)
-        {
-            GetStreamDefinitions(_Myself, i, array + i);
+            s_VivotekRtspStreamDefinitions* grown = (s_VivotekRtspStreamDefinitions*)AllocateMemory((uint)((streams + 1) * sizeof(s_VivotekRtspStreamDefinitions)));
+            CopyMemory(grown, array, (uint)(streams * sizeof(s_VivotekRtspStreamDefinitions)));
+            grown[streams] = definitions;
+            delete(array);
+            array = grown;
         }
         *(int*)((nint)_Myself + 612) = (int)array;
         return e_QSR_RESULT.QS_RESULT_OK;
