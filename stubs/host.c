@@ -161,7 +161,7 @@ typedef struct { void *handler, *event; } registration;
 static registration registrations[16];
 static int registered, loop_running;
 static pthread_mutex_t loop_lock = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
-extern unsigned WaitForSingleObject(void *, unsigned);
+extern unsigned STDCALL WaitForSingleObject(void *, unsigned);
 
 static void *event_loop(void *unused)
 {
