@@ -65,7 +65,8 @@ internal partial class Module1
     }
 
     // PTZ data is an action code. Pan takes the pan speed, tilt the tilt speed, and the camera's
-    // PTZ request gets both.
+    // PTZ request gets both, each brought back from the manager's 0 to 63 to the camera's 0 to
+    // 100 (rounded up, so that 100, 50, 20 and 0 arrive as they were set).
     internal static unsafe void DispatchPtzDataMode1(CqhVivotekPtzManager* _Myself, string sData)
     {
         if (!uint.TryParse(sData, out uint nAction))
@@ -73,7 +74,7 @@ internal partial class Module1
             return;
         }
         uint nSpeed = nAction < 1002 ? *(uint*)((nint)_Myself + 2616) : nAction < 1004 ? *(uint*)((nint)_Myself + 2620) : 0u;
-        VivotekCameraPtzCommand(*(CqhVivotekCamera**)_Myself, nAction, nSpeed);
+        VivotekCameraPtzCommand(*(CqhVivotekCamera**)_Myself, nAction, (nSpeed * 100u + 62u) / 63u);
     }
 
     // A pan/tilt-only camera takes the moves (1000 to 1003) and the stop (1019), nothing else.

@@ -52,8 +52,8 @@ internal struct CqhHardware
 [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct CqhVivotekEventsManager { }
 // +0 camera, +2604 mode, +2616 pan speed, +2620 tilt speed.
 [StructLayout(LayoutKind.Sequential, Size = 2624)] internal struct CqhVivotekPtzManager { }
-// +4 Basic, +5 Digest, six 256-byte challenge slots from +6 (realm, nonce, cnonce, qop, nonce
-// count, uri), the header at +1542.
+// +4 Basic, +5 Digest, six 256-byte challenge slots from +6 (realm, nonce, qop, algorithm,
+// opaque, uri), the header at +1542.
 [StructLayout(LayoutKind.Sequential, Size = 2566)] internal struct CqhVivotekAuthorizedTunnel { }
 
 [StructLayout(LayoutKind.Sequential, Size = 636)]

@@ -68,12 +68,14 @@ public unsafe class PtzTests
         CqhVivotekCamera* vivotekCamera = CreateCamera(camera, out CqhVivotek* hardware);
         CqhVivotekPtzManager* manager = Module1.InitializeVivotekPtzManager(Module1.AllocateZeroed<CqhVivotekPtzManager>(), vivotekCamera);
         Assert.Equal(2, *(int*)((nint)manager + 2604));
+        // Speeds reach the camera on its 0 to 100 scale, as the camera's own request gives them.
         Module1.SetPtzPanSpeed(manager, 100u);
-        Module1.SetPtzTiltSpeed(manager, 50u);
+        Module1.SetPtzTiltSpeed(manager, 20u);
         Module1.DispatchPtzData(manager, "1001");
-        Assert.Equal(new[] { 1001, 63 }, new[] { *(int*)((nint)vivotekCamera + 612), *(int*)((nint)vivotekCamera + 616) });
+        Module1.SendPtzCommand(vivotekCamera);
         Module1.DispatchPtzData(manager, "1003");
-        Assert.Equal(new[] { 1003, 31 }, new[] { *(int*)((nint)vivotekCamera + 612), *(int*)((nint)vivotekCamera + 616) });
+        Module1.SendPtzCommand(vivotekCamera);
+        Assert.Equal(new[] { "channel=0&move=right&speedpan=5", "channel=0&move=down&speedtilt=-3" }, camera.CamctrlRequests);
         // Pan/tilt only: zoom is not handed on; full PTZ hands it on.
         Module1.DispatchPtzData(manager, "1010");
         Assert.Equal(1003, *(int*)((nint)vivotekCamera + 612));
