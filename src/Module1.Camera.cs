@@ -38,7 +38,12 @@ internal partial class Module1
 
     internal static unsafe void StopPtzThread(CqhVivotekCamera* _Myself)
     {
-        // The loop sees the cleared flag within one pass and signals +600 when it has ended.
+        // The loop sees the cleared flag within one pass and signals +600 when it has ended; with
+        // the flag already clear (no start, or stopped before) there is no loop to wait for.
+        if (*(byte*)((nint)_Myself + 592) == 0)
+        {
+            return;
+        }
         *(byte*)((nint)_Myself + 592) = 0;
         WaitForSingleObject(*(void**)((nint)_Myself + 600), 10000u);
     }

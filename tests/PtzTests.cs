@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Xunit;
@@ -33,6 +34,11 @@ public unsafe class PtzTests
         Assert.Equal(1, requests.Count(r => r == "channel=0&auto=stop"));
         Assert.Equal("channel=0&auto=stop", requests.Last());
         Assert.Equal("NotifyCameraStarted device=0 result=0 context=5\nNotifyCameraStopped device=0 result=0 context=6\n", Native.TakeRecords());
+        // A stop after a failed start has no PTZ thread to wait for.
+        Module1.OnVivotekCameraStarted(vivotekCamera, e_QSR_RESULT.QS_RESULT_ERR_TIMEOUT, 7u, null);
+        Stopwatch stop = Stopwatch.StartNew();
+        Module1.OnVivotekCameraStopped(vivotekCamera, e_QSR_RESULT.QS_RESULT_OK, 8u);
+        Assert.InRange(stop.ElapsedMilliseconds, 0, 2000);
         Module1.ShutdownVivotekHardware(hardware);
     }
 
