@@ -24,7 +24,7 @@ internal partial class Module1
     internal static bool isNativeInitializedFromCctor;
 
     [FixedAddressValueType]
-    internal static int uninitializedCount;
+    internal static int initializedDomainCount;
 
     [FixedAddressValueType]
     internal static unsafe void** __onexitbegin_m;
@@ -52,9 +52,9 @@ internal partial class Module1
 
     internal static unsafe void InitializeLanguageSupport(CrtImplementationDetails.LanguageSupport* _pThis)
     {
-        FailInitializeAppDomain(_pThis);
+        InitializeAppDomain(_pThis);
         SetGcHandleMessage((GcHandleHolder*)_pThis, "The C++ module failed to load during native initialization.\n");
-        if (ShouldRunNativeExit())
+        if (ShouldInitializeNative())
         {
             if (HasNative() && __native_startup_state == __enative_startup_state.__uninitialized)
             {
@@ -69,7 +69,7 @@ internal partial class Module1
         SetGcHandleMessage((GcHandleHolder*)_pThis, "The C++ module failed to load during appdomain initialization.\n");
         _initatexit_app_domain();
         isExitHookEnabled = 1;
-        FailRegisterUnloadEvents(_pThis);
+        RegisterUnloadEvents(_pThis);
     }
 
     internal static unsafe void InitializeDefaultAppDomain()

@@ -942,17 +942,17 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool ShouldRunNativeExit()
+    internal static bool ShouldInitializeNative()
     {
-        return (HasPerProcess() && !isPerProcessInitialized) || (HasNative() && !isNativeInitialized && (int)__native_startup_state == 0);
+        return (HasPerProcess() && !isPerProcessInitialized) || (HasNative() && !isNativeInitialized && __native_startup_state == __enative_startup_state.__uninitialized);
     }
 
-    internal static void ClearFlagN()
+    internal static void ClearExitHookEnabled()
     {
         isExitHookEnabled = 0;
     }
 
-    internal static void ClearFlagD()
+    internal static void ClearExitCallbackGate()
     {
         exitCallbackGate = 0;
     }
@@ -962,34 +962,34 @@ internal partial class Module1
         isExitRequested = false;
     }
 
-    internal static void ClearProgressStateQ()
+    internal static void ClearProgressStateC()
     {
         progressStateC = CrtImplementationDetails.Progress.State.NotStarted;
     }
 
-    internal static void ClearProgressStateL()
+    internal static void ClearProgressStateB()
     {
         progressStateB = CrtImplementationDetails.Progress.State.NotStarted;
     }
 
-    internal static void ClearProgressStateT()
+    internal static void ClearProgressStateD()
     {
         progressStateD = CrtImplementationDetails.Progress.State.NotStarted;
     }
 
-    internal static void ClearProgressStateG()
+    internal static void ClearProgressStateA()
     {
         progressStateA = CrtImplementationDetails.Progress.State.NotStarted;
     }
 
-    internal static unsafe void FailInitializeAppDomain(CrtImplementationDetails.LanguageSupport* _pThis)
+    internal static unsafe void InitializeAppDomain(CrtImplementationDetails.LanguageSupport* _pThis)
     {
         SetGcHandleMessage((GcHandleHolder*)_pThis, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         InitializeDefaultAppDomain();
     }
 
     [DebuggerStepThrough]
-    internal static unsafe void FailRegisterUnloadEvents(CrtImplementationDetails.LanguageSupport* _pThis)
+    internal static unsafe void RegisterUnloadEvents(CrtImplementationDetails.LanguageSupport* _pThis)
     {
         SetGcHandleMessage((GcHandleHolder*)_pThis, "The C++ module failed to load during registration for the unload events.\n");
         RegisterUnloadHandler(OnAppDomainUnload);
@@ -1023,9 +1023,9 @@ internal partial class Module1
         // domains drops to zero.
         if (isExitHookEnabled != 0 && Interlocked.Exchange(ref exitCallbackGate, 1) == 0)
         {
-            bool flag = Interlocked.Decrement(ref uninitializedCount) == 0;
+            bool isLastDomain = Interlocked.Decrement(ref initializedDomainCount) == 0;
             _app_exit_callback();
-            if (flag)
+            if (isLastDomain)
             {
                 UninitializeDefaultDomain();
             }
@@ -1041,9 +1041,9 @@ internal partial class Module1
             // This undoes the increment from LoadNativeModule, so a failed load does not keep the
             // default domain alive. Errors raised during cleanup are chained onto the original
             // exception.
-            bool flag = Interlocked.Decrement(ref uninitializedCount) == 0;
+            bool isLastDomain = Interlocked.Decrement(ref initializedDomainCount) == 0;
             RunAppExitCallback();
-            if (flag)
+            if (isLastDomain)
             {
                 UninitializeDefaultDomain();
             }
@@ -1062,7 +1062,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe void LoadNativeModule(CrtImplementationDetails.LanguageSupport* _pThis)
     {
-        bool flag = false;
+        bool isDomainCounted = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
@@ -1073,14 +1073,14 @@ internal partial class Module1
             }
             finally
             {
-                Interlocked.Increment(ref uninitializedCount);
-                flag = true;
+                Interlocked.Increment(ref initializedDomainCount);
+                isDomainCounted = true;
             }
             InitializeLanguageSupport(_pThis);
         }
         catch (Exception innerException)
         {
-            if (flag)
+            if (isDomainCounted)
             {
                 HandleNativeLoadFailure(_pThis, innerException);
             }
@@ -1088,7 +1088,7 @@ internal partial class Module1
         }
         catch
         {
-            if (flag)
+            if (isDomainCounted)
             {
                 HandleNativeLoadFailure(_pThis, null);
             }
@@ -1742,7 +1742,7 @@ internal partial class Module1
 
     internal static unsafe void RunVivotekPtzLoop(CqhVivotekCamera* _Myself)
     {
-        bool flag = false;
+        bool wasMoving = false;
         // This waits for the start gate, up to 10 seconds, and then clears the 20-byte command
         // block. The action is set to 1019, the stop code, so the loop starts idle.
         WaitForSingleObject(*(void**)((nint)_Myself + 600), 10000u);
@@ -1762,15 +1762,15 @@ internal partial class Module1
             // for as long as it stays set.
             if (*(int*)((nint)_Myself + 612) == 1019)
             {
-                if (flag)
+                if (wasMoving)
                 {
                     SendPtzCommand(_Myself);
                 }
-                flag = false;
+                wasMoving = false;
             }
             else
             {
-                flag = true;
+                wasMoving = true;
                 SendPtzCommand(_Myself);
             }
             // The command lock is released before the sleep, so other threads can change the
