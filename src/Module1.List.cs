@@ -37,40 +37,40 @@ internal partial class Module1
 
     internal static unsafe void PopRtpQueueFront(std.RtpPacketList* _Myself)
     {
-        std.RtpListNodes._Node* node = *GetRtpNodeHeadLink(*(std.RtpListNodes._Node**)((nint)_Myself + 20));
-        *GetRtpNodeHeadLink(*GetRtpNodeNextLink(node)) = *GetRtpNodeHeadLink(node);
-        *GetRtpNodeNextLink(*GetRtpNodeHeadLink(node)) = *GetRtpNodeNextLink(node);
+        std.RtpListNodes._Node* node = *GetRtpNodeNextLink(*(std.RtpListNodes._Node**)((nint)_Myself + 20));
+        *GetRtpNodeNextLink(*GetRtpNodePrevLink(node)) = *GetRtpNodeNextLink(node);
+        *GetRtpNodePrevLink(*GetRtpNodeNextLink(node)) = *GetRtpNodePrevLink(node);
         DestroyRtpNode((std.RtpNodeAllocator*)((nint)_Myself + 8), node);
         FreeRtpNode((std.RtpNodeAllocator*)((nint)_Myself + 8), node, 1u);
         *(int*)((nint)_Myself + 24) -= 1;
     }
 
-    internal static unsafe void EnqueueDevice(DeviceQueue* _Myself, CqhDevice* type)
+    internal static unsafe void EnqueueDevice(DeviceQueue* _Myself, CqhDevice* pDevice)
     {
         std.DeviceList* list = (std.DeviceList*)((nint)_Myself + 4);
         std.DeviceListNodes._Node* head = *(std.DeviceListNodes._Node**)((nint)list + 20);
-        std.DeviceListNodes._Node* last = *GetNodeNextLink(head);
+        std.DeviceListNodes._Node* last = *GetNodePrevLink(head);
         std.DeviceListNodes._Node* node = AllocateListNodes((std.DeviceNodeAllocator*)((nint)list + 8), 1u);
-        AssignNodeLink((std.DeviceNodePtrAllocator*)((nint)list + 12), GetNodeHeadLink(node), &head);
-        AssignNodeLink((std.DeviceNodePtrAllocator*)((nint)list + 12), GetNodeNextLink(node), &last);
-        AssignDeviceSlot((std.DevicePtrAllocator*)((nint)list + 16), GetNodeDeviceLink(node), &type);
+        AssignNodeLink((std.DeviceNodePtrAllocator*)((nint)list + 12), GetNodeNextLink(node), &head);
+        AssignNodeLink((std.DeviceNodePtrAllocator*)((nint)list + 12), GetNodePrevLink(node), &last);
+        AssignDeviceSlot((std.DevicePtrAllocator*)((nint)list + 16), GetNodeDeviceLink(node), &pDevice);
         *(int*)((nint)list + 24) += 1;
-        *GetNodeNextLink(head) = node;
-        *GetNodeHeadLink(last) = node;
+        *GetNodePrevLink(head) = node;
+        *GetNodeNextLink(last) = node;
     }
 
     internal static unsafe void EnqueueRtpPacket(RtpPacketQueue* _Myself, CqhRTPPacket* pPacket)
     {
         std.RtpPacketList* list = (std.RtpPacketList*)((nint)_Myself + 4);
         std.RtpListNodes._Node* head = *(std.RtpListNodes._Node**)((nint)list + 20);
-        std.RtpListNodes._Node* last = *GetRtpNodeNextLink(head);
+        std.RtpListNodes._Node* last = *GetRtpNodePrevLink(head);
         std.RtpListNodes._Node* node = AllocateRtpNodes((std.RtpNodeAllocator*)((nint)list + 8), 1u);
-        AssignRtpNodeLink((std.RtpNodePtrAllocator*)((nint)list + 12), GetRtpNodeHeadLink(node), &head);
-        AssignRtpNodeLink((std.RtpNodePtrAllocator*)((nint)list + 12), GetRtpNodeNextLink(node), &last);
+        AssignRtpNodeLink((std.RtpNodePtrAllocator*)((nint)list + 12), GetRtpNodeNextLink(node), &head);
+        AssignRtpNodeLink((std.RtpNodePtrAllocator*)((nint)list + 12), GetRtpNodePrevLink(node), &last);
         AssignRtpPacketSlot((std.MemoryBlock*)((nint)list + 16), GetRtpNodePacketLink(node), &pPacket);
         *(int*)((nint)list + 24) += 1;
-        *GetRtpNodeNextLink(head) = node;
-        *GetRtpNodeHeadLink(last) = node;
+        *GetRtpNodePrevLink(head) = node;
+        *GetRtpNodeNextLink(last) = node;
     }
 
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
@@ -92,8 +92,8 @@ internal partial class Module1
         std.DeviceList* list = (std.DeviceList*)((nint)_Myself + 4);
         ResetRtpContainer((std.RtpPacketListContainer*)list);
         std.DeviceListNodes._Node* head = AllocateListNodes((std.DeviceNodeAllocator*)((nint)list + 8), 1u);
-        AssignNodeLink((std.DeviceNodePtrAllocator*)((nint)list + 12), GetNodeHeadLink(head), &head);
         AssignNodeLink((std.DeviceNodePtrAllocator*)((nint)list + 12), GetNodeNextLink(head), &head);
+        AssignNodeLink((std.DeviceNodePtrAllocator*)((nint)list + 12), GetNodePrevLink(head), &head);
         *(std.DeviceListNodes._Node**)((nint)list + 20) = head;
         *(int*)((nint)list + 24) = 0;
         *(void**)((nint)_Myself + 32) = CreateEventA(null, 0, 1, null);
@@ -103,10 +103,10 @@ internal partial class Module1
     internal static unsafe RtpPacketQueue* InitializeRtpPacketQueue(RtpPacketQueue* _Myself)
     {
         std.RtpPacketList* list = (std.RtpPacketList*)((nint)_Myself + 4);
-        ResetRtpMapBase((std.RtpPacketListBase*)list);
+        ResetRtpListBase((std.RtpPacketListBase*)list);
         std.RtpListNodes._Node* head = AllocateRtpNodes((std.RtpNodeAllocator*)((nint)list + 8), 1u);
-        AssignRtpNodeLink((std.RtpNodePtrAllocator*)((nint)list + 12), GetRtpNodeHeadLink(head), &head);
         AssignRtpNodeLink((std.RtpNodePtrAllocator*)((nint)list + 12), GetRtpNodeNextLink(head), &head);
+        AssignRtpNodeLink((std.RtpNodePtrAllocator*)((nint)list + 12), GetRtpNodePrevLink(head), &head);
         *(std.RtpListNodes._Node**)((nint)list + 20) = head;
         *(int*)((nint)list + 24) = 0;
         *(void**)((nint)_Myself + 32) = CreateEventA(null, 0, 1, null);
@@ -117,9 +117,9 @@ internal partial class Module1
     {
         std.DeviceList* list = (std.DeviceList*)((nint)_Myself + 4);
         std.DeviceListNodes._Node* head = *(std.DeviceListNodes._Node**)((nint)list + 20);
-        for (std.DeviceListNodes._Node* node = *GetNodeHeadLink(head); node != head;)
+        for (std.DeviceListNodes._Node* node = *GetNodeNextLink(head); node != head;)
         {
-            std.DeviceListNodes._Node* next = *GetNodeHeadLink(node);
+            std.DeviceListNodes._Node* next = *GetNodeNextLink(node);
             FreeListNode((std.DeviceNodeAllocator*)((nint)list + 8), node, 1u);
             node = next;
         }

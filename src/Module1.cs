@@ -1378,38 +1378,38 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool PostDeviceToQueue(DeviceQueue* _Myself, CqhDevice* type)
+    internal static unsafe bool PostDeviceToQueue(DeviceQueue* _Myself, CqhDevice* pDevice)
     {
         // The same 10-second lock pattern is used here. When the lock times out, the device is not
         // queued and the method returns false.
         uint num = WaitForSingleObject(*(void**)((nint)_Myself + 32), 10000u);
         if (num == 0)
         {
-            EnqueueDevice(_Myself, type);
+            EnqueueDevice(_Myself, pDevice);
             SetEvent(*(void**)((nint)_Myself + 32));
             return true;
         }
         return false;
     }
 
-    internal static unsafe std.DeviceList.Iterator* CopyListIterator(std.DeviceList* _Pli, std.DeviceList.Iterator* _Result)
+    internal static unsafe std.DeviceList.Iterator* InitializeListIteratorStart(std.DeviceList* _Pli, std.DeviceList.Iterator* _Result)
     {
-        InitializeListIterator(_Result, *GetNodeHeadLink(*(std.DeviceListNodes._Node**)((nint)_Pli + 20)), _Pli);
+        InitializeListIterator(_Result, *GetNodeNextLink(*(std.DeviceListNodes._Node**)((nint)_Pli + 20)), _Pli);
         return _Result;
     }
 
-    internal static unsafe std.DeviceList.Iterator* CopyListIteratorReverse(std.DeviceList* _Pli, std.DeviceList.Iterator* _Result)
+    internal static unsafe std.DeviceList.Iterator* InitializeListIteratorEnd(std.DeviceList* _Pli, std.DeviceList.Iterator* _Result)
     {
         InitializeListIterator(_Result, *(std.DeviceListNodes._Node**)((nint)_Pli + 20), _Pli);
         return _Result;
     }
 
-    internal static unsafe std.DeviceListNodes._Node** GetNodeHeadLink(std.DeviceListNodes._Node* _Pnode)
+    internal static unsafe std.DeviceListNodes._Node** GetNodeNextLink(std.DeviceListNodes._Node* _Pnode)
     {
         return (std.DeviceListNodes._Node**)_Pnode;
     }
 
-    internal static unsafe std.DeviceListNodes._Node** GetNodeNextLink(std.DeviceListNodes._Node* _Pnode)
+    internal static unsafe std.DeviceListNodes._Node** GetNodePrevLink(std.DeviceListNodes._Node* _Pnode)
     {
         return (std.DeviceListNodes._Node**)((nint)_Pnode + 4);
     }
@@ -1519,7 +1519,7 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        *(std.DeviceListNodes._Node**)((nint)_Myself + 4) = *GetNodeHeadLink(*(std.DeviceListNodes._Node**)((nint)_Myself + 4));
+        *(std.DeviceListNodes._Node**)((nint)_Myself + 4) = *GetNodeNextLink(*(std.DeviceListNodes._Node**)((nint)_Myself + 4));
         return _Myself;
     }
 
@@ -2519,7 +2519,7 @@ internal partial class Module1
 
     internal static unsafe std.RtpPacketList.Iterator* InitializeRtpIteratorStart(std.RtpPacketList* _Plist, std.RtpPacketList.Iterator* _Result)
     {
-        InitializeRtpIterator(_Result, *GetRtpNodeHeadLink(*(std.RtpListNodes._Node**)((nint)_Plist + 20)), _Plist);
+        InitializeRtpIterator(_Result, *GetRtpNodeNextLink(*(std.RtpListNodes._Node**)((nint)_Plist + 20)), _Plist);
         return _Result;
     }
 
@@ -2539,13 +2539,13 @@ internal partial class Module1
         // The sentinel head is relinked to itself and the count is zeroed before the old nodes are
         // freed. This leaves the list empty and consistent even while the walk is still running.
         std.RtpListNodes._Node* head = *(std.RtpListNodes._Node**)((nint)_Myself + 20);
-        std.RtpListNodes._Node* ptr = *GetRtpNodeHeadLink(head);
-        *GetRtpNodeHeadLink(head) = head;
+        std.RtpListNodes._Node* ptr = *GetRtpNodeNextLink(head);
         *GetRtpNodeNextLink(head) = head;
+        *GetRtpNodePrevLink(head) = head;
         *(int*)((nint)_Myself + 24) = 0;
         while (ptr != *(std.RtpListNodes._Node**)((nint)_Myself + 20))
         {
-            std.RtpListNodes._Node* next = *GetRtpNodeHeadLink(ptr);
+            std.RtpListNodes._Node* next = *GetRtpNodeNextLink(ptr);
             DestroyRtpNode((std.RtpNodeAllocator*)((nint)_Myself + 8), ptr);
             FreeRtpNode((std.RtpNodeAllocator*)((nint)_Myself + 8), ptr, 1u);
             ptr = next;
@@ -2563,27 +2563,27 @@ internal partial class Module1
         return !RtpIteratorEquals(_Left, _Right);
     }
 
-    internal static unsafe void ResetRtpMapBase(std.RtpPacketListBase* _Myself)
+    internal static unsafe void ResetRtpListBase(std.RtpPacketListBase* _Myself)
     {
-        ResetRtpTreeBase((std.RtpPacketListValue*)_Myself);
+        ResetRtpListValue((std.RtpPacketListValue*)_Myself);
     }
 
-    internal static unsafe void ResetRtpTreeBase(std.RtpPacketListValue* _Myself)
+    internal static unsafe void ResetRtpListValue(std.RtpPacketListValue* _Myself)
     {
-        ResetRtpTreeNode((std.RtpListNodes*)_Myself);
+        ResetRtpListNodes((std.RtpListNodes*)_Myself);
     }
 
-    internal static unsafe void ResetRtpTreeNode(std.RtpListNodes* _Myself)
+    internal static unsafe void ResetRtpListNodes(std.RtpListNodes* _Myself)
     {
         ResetRtpContainer((std.RtpPacketListContainer*)_Myself);
     }
 
-    internal static unsafe std.RtpListNodes._Node** GetRtpNodeHeadLink(std.RtpListNodes._Node* _Pnode)
+    internal static unsafe std.RtpListNodes._Node** GetRtpNodeNextLink(std.RtpListNodes._Node* _Pnode)
     {
         return (std.RtpListNodes._Node**)_Pnode;
     }
 
-    internal static unsafe std.RtpListNodes._Node** GetRtpNodeNextLink(std.RtpListNodes._Node* _Pnode)
+    internal static unsafe std.RtpListNodes._Node** GetRtpNodePrevLink(std.RtpListNodes._Node* _Pnode)
     {
         return (std.RtpListNodes._Node**)((nint)_Pnode + 4);
     }
@@ -2591,8 +2591,8 @@ internal partial class Module1
     internal static unsafe void ReleaseRtpQueue(std.RtpPacketList* _Myself)
     {
         ClearRtpQueue(_Myself);
-        DestroyRtpNodeLink((std.RtpNodePtrAllocator*)((nint)_Myself + 12), GetRtpNodeHeadLink(*(std.RtpListNodes._Node**)((nint)_Myself + 20)));
         DestroyRtpNodeLink((std.RtpNodePtrAllocator*)((nint)_Myself + 12), GetRtpNodeNextLink(*(std.RtpListNodes._Node**)((nint)_Myself + 20)));
+        DestroyRtpNodeLink((std.RtpNodePtrAllocator*)((nint)_Myself + 12), GetRtpNodePrevLink(*(std.RtpListNodes._Node**)((nint)_Myself + 20)));
         FreeRtpNode((std.RtpNodeAllocator*)((nint)_Myself + 8), *(std.RtpListNodes._Node**)((nint)_Myself + 20), 1u);
         *(int*)((nint)_Myself + 20) = 0;
     }
@@ -2615,7 +2615,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyRtpNode(std.RtpNodeAllocator* _Myself, std.RtpListNodes._Node* _Ptr)
     {
-        DestroyRtpTreeNode(_Ptr);
+        DestroyRtpListNode(_Ptr);
     }
 
     internal static unsafe std.RtpPacketList.Iterator* InitializeRtpIterator(std.RtpPacketList.Iterator* _Myself, std.RtpListNodes._Node* _Pnode, std.RtpPacketList* _Plist)
@@ -2700,7 +2700,7 @@ internal partial class Module1
         {
             _invalid_parameter_noinfo();
         }
-        *(std.RtpListNodes._Node**)((nint)_Myself + 4) = *GetRtpNodeHeadLink(*(std.RtpListNodes._Node**)((nint)_Myself + 4));
+        *(std.RtpListNodes._Node**)((nint)_Myself + 4) = *GetRtpNodeNextLink(*(std.RtpListNodes._Node**)((nint)_Myself + 4));
         return _Myself;
     }
 
@@ -2751,7 +2751,7 @@ internal partial class Module1
         return AllocateAuxContainerBuffer(_Count, null);
     }
 
-    internal static unsafe void DestroyRtpTreeNode(std.RtpListNodes._Node* _Ptr)
+    internal static unsafe void DestroyRtpListNode(std.RtpListNodes._Node* _Ptr)
     {
     }
 

@@ -16,8 +16,8 @@ public unsafe class QueueTests
     {
         List<nint> devices = new List<nint>();
         std.DeviceList.Iterator device, end;
-        Module1.CopyListIteratorReverse(list, &end);
-        for (Module1.CopyListIterator(list, &device); Module1.ListIteratorNotEqual((std.DeviceList.ConstIterator*)&device, (std.DeviceList.ConstIterator*)&end); Module1.IncrementListIterator(&device))
+        Module1.InitializeListIteratorEnd(list, &end);
+        for (Module1.InitializeListIteratorStart(list, &device); Module1.ListIteratorNotEqual((std.DeviceList.ConstIterator*)&device, (std.DeviceList.ConstIterator*)&end); Module1.IncrementListIterator(&device))
         {
             devices.Add((nint)(*Module1.GetListIteratorDevice(&device)));
         }
@@ -45,8 +45,8 @@ public unsafe class QueueTests
         DeviceQueue* second = Module1.InitializeDeviceQueue(Module1.AllocateZeroed<DeviceQueue>());
         std.DeviceList.Iterator* begin = stackalloc std.DeviceList.Iterator[2];
         std.DeviceList.Iterator* end = begin + 1;
-        Module1.CopyListIterator((std.DeviceList*)((nint)first + 4), begin);
-        Module1.CopyListIteratorReverse((std.DeviceList*)((nint)second + 4), end);
+        Module1.InitializeListIteratorStart((std.DeviceList*)((nint)first + 4), begin);
+        Module1.InitializeListIteratorEnd((std.DeviceList*)((nint)second + 4), end);
         Assert.Throws<ArgumentException>(() => Module1.ListIteratorNotEqual((std.DeviceList.ConstIterator*)begin, (std.DeviceList.ConstIterator*)end));
         Assert.Throws<ArgumentException>(() => Module1.GetListIteratorDevice(begin));
         Module1.DestroyDeviceQueue(first);

@@ -127,8 +127,8 @@ internal static unsafe class HostExample
     {
         std.DeviceList* list = (std.DeviceList*)((nint)(*(DeviceQueue**)((nint)hardware + 1232)) + 4);
         std.DeviceList.Iterator device, end;
-        Module1.CopyListIteratorReverse(list, &end);
-        for (Module1.CopyListIterator(list, &device); Module1.ListIteratorNotEqual((std.DeviceList.ConstIterator*)&device, (std.DeviceList.ConstIterator*)&end); Module1.IncrementListIterator(&device))
+        Module1.InitializeListIteratorEnd(list, &end);
+        for (Module1.InitializeListIteratorStart(list, &device); Module1.ListIteratorNotEqual((std.DeviceList.ConstIterator*)&device, (std.DeviceList.ConstIterator*)&end); Module1.IncrementListIterator(&device))
         {
             Console.WriteLine($"device queue: device {*(uint*)((nint)(*Module1.GetListIteratorDevice(&device)) + 404)}");
         }
