@@ -1350,7 +1350,7 @@ internal partial class Module1
         return e_QSR_RESULT.QS_RESULT_ERR_SUBSYSTEM_UNSUPPORTED;
     }
 
-    internal static unsafe int GetHttpClientStatus(CqhVivotekHttpClient* _Myself)
+    internal static unsafe int GetAudioInputCount(CqhVivotekHttpClient* _Myself)
     {
         return *(int*)((nint)_Myself + 628);
     }

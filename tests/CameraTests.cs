@@ -25,7 +25,7 @@ public unsafe class CameraTests
         Assert.Equal(e_QSR_RESULT.QS_RESULT_OK, Module1.CreateVivotekHardware(Native.Ansi("127.0.0.1"), camera.Port, Native.Ansi("admin"), Native.Ansi("secret"), &hardware));
         CqhVivotekHttpClient* client = *(CqhVivotekHttpClient**)((nint)hardware + 1224);
         Assert.Equal(8554, Module1.GetHttpClientPort(client));
-        Assert.Equal(2, Module1.GetHttpClientStatus(client));
+        Assert.Equal(2, Module1.GetAudioInputCount(client));
         Assert.True(Module1.HasResolution(client, 1280, 720) && Module1.HasResolution(client, 640, 480));
         Assert.Equal("live.sdp", new string((sbyte*)Module1.GetStreamDefinitionPointer(client, 0)));
         Assert.Equal("live2.sdp", new string((sbyte*)Module1.GetStreamDefinitionPointer(client, 1)));
@@ -56,8 +56,8 @@ public unsafe class CameraTests
     {
         using CameraStandIn camera = new CameraStandIn(Parameters);
         CqhVivotekHttpClient* client = camera.Connect();
-        byte* definitions = stackalloc byte[532];
-        for (int i = 0; i < 532; i++)
+        byte* definitions = stackalloc byte[sizeof(s_VivotekRtspStreamDefinitions)];
+        for (int i = 0; i < sizeof(s_VivotekRtspStreamDefinitions); i++)
         {
             definitions[i] = 0xFF;
         }
