@@ -63,8 +63,8 @@ class Handler(BaseHTTPRequestHandler):
         path, _, query = self.path.partition("?")
         if path == "/cgi-bin/admin/getparam.cgi":
             prefix = unquote(query)
-            lines = [l for l in read_params(args.params) if l.split("=", 1)[0].startswith(prefix)]
-            return self.reply(200, "".join(l + "\r\n" for l in lines).encode())
+            lines = [line for line in read_params(args.params) if line.split("=", 1)[0].startswith(prefix)]
+            return self.reply(200, "".join(line + "\r\n" for line in lines).encode())
         if path == "/cgi-bin/viewer/camctrl.cgi":
             record(query)
             return self.reply(200, b"OK\r\n")
@@ -73,13 +73,13 @@ class Handler(BaseHTTPRequestHandler):
 
 def main():
     global args, log_file
-    p = argparse.ArgumentParser(description="Camera stand-in (not the device).")
-    p.add_argument("--port", type=int, required=True, help="TCP port on 127.0.0.1; 0 picks a free one")
-    p.add_argument("--params", required=True, help="file of name='value' lines, re-read per request")
-    p.add_argument("--user")
-    p.add_argument("--password")
-    p.add_argument("--log", help="file that receives one line per camctrl request")
-    args = p.parse_args()
+    parser = argparse.ArgumentParser(description="Camera stand-in (not the device).")
+    parser.add_argument("--port", type=int, required=True, help="TCP port on 127.0.0.1; 0 picks a free one")
+    parser.add_argument("--params", required=True, help="file of name='value' lines, re-read per request")
+    parser.add_argument("--user")
+    parser.add_argument("--password")
+    parser.add_argument("--log", help="file that receives one line per camctrl request")
+    args = parser.parse_args()
     if args.log:
         log_file = open(args.log, "w", encoding="utf-8")  # created empty at start
     signal.signal(signal.SIGTERM, lambda *_: sys.exit(0))

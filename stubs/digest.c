@@ -29,11 +29,11 @@ void DigestCalcHA1(const char *algorithm, const char *user, const char *realm, c
 }
 
 void DigestCalcResponse(const char *ha1, const char *nonce, const char *nonce_count, const char *cnonce,
-                        const char *qop, const char *method, const char *uri, const char *entity, char *response)
+                        const char *qop, const char *method, const char *uri, const char *entity_hash, char *response)
 {
     char text[1024], ha2[33];
     snprintf(text, sizeof text, "%s:%s%s%s", method, uri, strcasecmp(qop, "auth-int") == 0 ? ":" : "",
-             strcasecmp(qop, "auth-int") == 0 ? entity : "");
+             strcasecmp(qop, "auth-int") == 0 ? entity_hash : "");
     md5_hex(text, ha2);
     if (*qop)
         snprintf(text, sizeof text, "%s:%s:%s:%s:%s:%s", ha1, nonce, nonce_count, cnonce, qop, ha2);

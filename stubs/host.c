@@ -126,7 +126,7 @@ int GetLocalQS_Time(void *time_out)
     clock_gettime(CLOCK_REALTIME, &now);
     int64_t seconds = now.tv_sec;
     memcpy(time_out, &seconds, 8);
-    *(unsigned *)((char *)time_out + 8) = (unsigned)(now.tv_nsec / 1000000);
+    *(unsigned *)((char *)time_out + 8) = now.tv_nsec / 1000000;
     return 0;
 }
 
@@ -134,7 +134,7 @@ uint64_t QSR_GetTickCount(void)
 {
     struct timespec now;
     clock_gettime(CLOCK_MONOTONIC, &now);
-    return (uint64_t)now.tv_sec * 1000u + (uint64_t)(now.tv_nsec / 1000000);
+    return (uint64_t)now.tv_sec * 1000u + now.tv_nsec / 1000000;
 }
 
 /* Events are host messages: +0 the kind, +4 the device, +40 the result. */

@@ -2,7 +2,8 @@
  * driver calls, for Linux under 32-bit Mono, bound by the dllmap in Program.dll.config.
  * Events are pthread mutex/condition pairs; a C++ exception becomes a managed SEHException,
  * as it does when it crosses into managed code; the unload handler is kept here and handed to
- * the host by StandIn_TakeUnloadHandler, since native code cannot call managed code at exit. */
+ * the host by StandIn_TakeUnloadHandler, since Mono cannot marshal the handler's object arguments
+ * for a call from native code. */
 #include <errno.h>
 #include <pthread.h>
 #include <stdint.h>
@@ -69,11 +70,11 @@ unsigned STDCALL WaitForSingleObject(void *handle, unsigned milliseconds)
         else
             timed_out = pthread_cond_timedwait(&event->changed, &event->lock, &deadline) == ETIMEDOUT;
     }
-    int got = event->signalled;
-    if (got && !event->manual_reset)
+    int signalled = event->signalled;
+    if (signalled && !event->manual_reset)
         event->signalled = 0;
     pthread_mutex_unlock(&event->lock);
-    return got ? 0 : 0x102;
+    return signalled ? 0 : 0x102;
 }
 
 int STDCALL CloseHandle(void *handle)

@@ -73,7 +73,7 @@ public unsafe class PtzTests
         using CameraStandIn camera = new CameraStandIn("network_ipaddress='127.0.0.1'\ncamctrl_c0_isptz='2'\n");
         CqhVivotekCamera* vivotekCamera = CreateCamera(camera, out CqhVivotek* hardware);
         CqhVivotekPtzManager* manager = Module1.InitializeVivotekPtzManager(Module1.AllocateZeroed<CqhVivotekPtzManager>(), vivotekCamera);
-        Assert.Equal(2, *(int*)((nint)manager + 2604));
+        Assert.Equal((int)CqhVivotekHttpClient.PtzState.PanTiltOnly, *(int*)((nint)manager + 2604));
         // Speeds reach the camera on its 0 to 100 scale, as the camera's own request gives them.
         Module1.SetPtzPanSpeed(manager, 100u);
         Module1.SetPtzTiltSpeed(manager, 20u);
@@ -85,7 +85,7 @@ public unsafe class PtzTests
         // Pan/tilt only: zoom is not handed on; full PTZ hands it on.
         Module1.DispatchPtzData(manager, "1010");
         Assert.Equal(1003, *(int*)((nint)vivotekCamera + 612));
-        *(int*)((nint)manager + 2604) = 1;
+        *(int*)((nint)manager + 2604) = (int)CqhVivotekHttpClient.PtzState.PtzEnabled;
         Module1.DispatchPtzData(manager, "1010");
         Assert.Equal(1010, *(int*)((nint)vivotekCamera + 612));
         Module1.delete(manager);

@@ -1,7 +1,7 @@
 using System;
 using Xunit;
 
-// The rules that the jobs rest on and that need no device.
+// The parsing and conversion rules, which need no device.
 public unsafe class RuleTests
 {
     private static string Table(CqhVivotekHttpClient* client)

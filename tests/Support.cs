@@ -8,7 +8,7 @@ using System.Text;
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 // The camera stand-in (stubs/camera.py) on a free port of 127.0.0.1, with a parameter file that
-// the test writes, and the record of the host stand-in.
+// the test writes.
 internal sealed class CameraStandIn : IDisposable
 {
     private readonly Process process;

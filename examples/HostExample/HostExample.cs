@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 using System.Text;
 
 // The host's part, and no more: loads the driver, creates its hardware for the camera named on the
-// command line (address, port, user, password), runs its jobs and prints what the driver found
-// and what the host stand-in was told.
+// command line (address, port, user, password), runs its PTZ, host requests, events and queues,
+// and prints what the driver found and what the host stand-in was told.
 internal static unsafe class HostExample
 {
     [DllImport("qshost.dll")]
