@@ -1906,10 +1906,9 @@ internal partial class Module1
     internal static unsafe e_QSR_RESULT GetCameraIpAddress(CqhVivotekHttpClient* _Myself)
     {
         string sResponse = null;
-        string sCommand = null;
-        string sCommand2 = (sCommand = "cgi-bin/admin/getparam.cgi?network_ipaddress");
-        e_QSR_RESULT result = SendHttpQuery(_Myself, sCommand2, ref sResponse, null, true);
-        if ((uint)result > 0u)
+        string sCommand = "cgi-bin/admin/getparam.cgi?network_ipaddress";
+        e_QSR_RESULT result = SendHttpQuery(_Myself, sCommand, ref sResponse, null, true);
+        if (result != e_QSR_RESULT.QS_RESULT_OK)
         {
             return result;
         }
@@ -1934,20 +1933,15 @@ internal partial class Module1
     internal static unsafe ushort GetAudioCodec(CqhVivotekHttpClient* _Myself)
     {
         string sResponse = null;
-        string sCommand = null;
         // A zero value in the audio field at offset 628 means no audio, and the camera is not
         // queried at all. The value 65535 means the codec is unknown or the query failed.
         if (*(int*)((nint)_Myself + 628) == 0)
         {
             return 65535;
         }
-        string sCommand2 = (sCommand = "cgi-bin/admin/getparam.cgi?audioin_c0_s0_codectype");
-        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, sCommand2, ref sResponse, null, true);
-        if (eQSR_RESULT != 0)
-        {
-            return 65535;
-        }
-        if (eQSR_RESULT != 0)
+        string sCommand = "cgi-bin/admin/getparam.cgi?audioin_c0_s0_codectype";
+        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, sCommand, ref sResponse, null, true);
+        if (eQSR_RESULT != e_QSR_RESULT.QS_RESULT_OK)
         {
             return 65535;
         }
@@ -1971,10 +1965,9 @@ internal partial class Module1
     internal static unsafe bool HasPtzCapability(CqhVivotekHttpClient* _Myself)
     {
         string sResponse = null;
-        string sCommand = null;
-        string sCommand2 = (sCommand = "cgi-bin/admin/getparam.cgi?capability_ptzenabled");
-        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, sCommand2, ref sResponse, null, true);
-        if (eQSR_RESULT != 0)
+        string sCommand = "cgi-bin/admin/getparam.cgi?capability_ptzenabled";
+        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, sCommand, ref sResponse, null, true);
+        if (eQSR_RESULT != e_QSR_RESULT.QS_RESULT_OK)
         {
             return false;
         }
@@ -1993,10 +1986,9 @@ internal partial class Module1
     internal static unsafe bool HasMulticastCapability(CqhVivotekHttpClient* _Myself)
     {
         string sResponse = null;
-        string sCommand = null;
-        string sCommand2 = (sCommand = "cgi-bin/admin/getparam.cgi?capability_protocol_rtp_multicast");
-        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, sCommand2, ref sResponse, null, true);
-        if (eQSR_RESULT != 0)
+        string sCommand = "cgi-bin/admin/getparam.cgi?capability_protocol_rtp_multicast";
+        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, sCommand, ref sResponse, null, true);
+        if (eQSR_RESULT != e_QSR_RESULT.QS_RESULT_OK)
         {
             return false;
         }
@@ -2016,9 +2008,8 @@ internal partial class Module1
     {
         string sResponse = null;
         string[] array = null;
-        string sCommand2;
-        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, sCommand2 = $"cgi-bin/admin/getparam.cgi?network_http_s{iStream}_accessname", ref sResponse, pDebugEntity, true);
-        if (eQSR_RESULT != 0)
+        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, $"cgi-bin/admin/getparam.cgi?network_http_s{iStream}_accessname", ref sResponse, pDebugEntity, true);
+        if (eQSR_RESULT != e_QSR_RESULT.QS_RESULT_OK)
         {
             return "";
         }
@@ -2072,10 +2063,8 @@ internal partial class Module1
     internal static unsafe string GetAccessName(CqhVivotekHttpClient* _Myself, string sAccessName)
     {
         string sResponse = null;
-        string sCommand = null;
-        string sCommand2 = (sCommand = sAccessName);
-        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, sCommand2, ref sResponse, null, true);
-        if (eQSR_RESULT != 0)
+        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, sAccessName, ref sResponse, null, true);
+        if (eQSR_RESULT != e_QSR_RESULT.QS_RESULT_OK)
         {
             return string.Empty;
         }
@@ -2087,8 +2076,7 @@ internal partial class Module1
     {
         string sResponse = null;
         string[] array = null;
-        string sCommand2;
-        if ((int)SendHttpQuery(_Myself, sCommand2 = $"cgi-bin/admin/getparam.cgi?videoin_c0_s{iStream}_resolution", ref sResponse, null, true) != 0)
+        if (SendHttpQuery(_Myself, $"cgi-bin/admin/getparam.cgi?videoin_c0_s{iStream}_resolution", ref sResponse, null, true) != e_QSR_RESULT.QS_RESULT_OK)
         {
             return false;
         }
@@ -2132,7 +2120,7 @@ internal partial class Module1
         // back as zero or as an empty string.
         memset((void*)pStreamDefinitions, 0, 532u);
         text = $"cgi-bin/admin/getparam.cgi?network_rtsp_s{iStream}";
-        if ((int)SendHttpQuery(_Myself, text, ref sResponse, null, true) != 0)
+        if (SendHttpQuery(_Myself, text, ref sResponse, null, true) != e_QSR_RESULT.QS_RESULT_OK)
         {
             return false;
         }
@@ -2207,8 +2195,7 @@ internal partial class Module1
     {
         string sResponse = null;
         string[] array = null;
-        string sCommand2;
-        if ((int)SendHttpQuery(_Myself, sCommand2 = "cgi-bin/admin/getparam.cgi?network_rtsp_port", ref sResponse, null, true) != 0)
+        if (SendHttpQuery(_Myself, "cgi-bin/admin/getparam.cgi?network_rtsp_port", ref sResponse, null, true) != e_QSR_RESULT.QS_RESULT_OK)
         {
             return 0;
         }
@@ -2230,8 +2217,7 @@ internal partial class Module1
         string sResponse = null;
         string[] array = null;
         string text = null;
-        string sCommand2;
-        if ((int)SendHttpQuery(_Myself, sCommand2 = "cgi-bin/admin/getparam.cgi?network_rtsp_authmode", ref sResponse, null, true) != 0)
+        if (SendHttpQuery(_Myself, "cgi-bin/admin/getparam.cgi?network_rtsp_authmode", ref sResponse, null, true) != e_QSR_RESULT.QS_RESULT_OK)
         {
             return "";
         }
@@ -2383,10 +2369,9 @@ internal partial class Module1
     internal static unsafe CqhVivotekHttpClient.PtzState GetPtzState(CqhVivotekHttpClient* _Myself, int iStream)
     {
         string sResponse = null;
-        string sCommand = null;
-        string sCommand2 = (sCommand = $"cgi-bin/admin/getparam.cgi?camctrl_c{iStream}_isptz");
-        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, sCommand2, ref sResponse, null, true);
-        if (eQSR_RESULT != 0)
+        string sCommand = $"cgi-bin/admin/getparam.cgi?camctrl_c{iStream}_isptz";
+        e_QSR_RESULT eQSR_RESULT = SendHttpQuery(_Myself, sCommand, ref sResponse, null, true);
+        if (eQSR_RESULT != e_QSR_RESULT.QS_RESULT_OK)
         {
             return CqhVivotekHttpClient.PtzState.Unknown;
         }
