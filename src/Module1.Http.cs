@@ -46,7 +46,7 @@ internal partial class Module1
     internal static unsafe string GetCameraParameter(CqhVivotekHttpClient* _Myself, string sName)
     {
         string sResponse = null;
-        if (SendHttpQuery(_Myself, "cgi-bin/admin/getparam.cgi?" + sName, ref sResponse, null, true) != 0 || string.IsNullOrEmpty(sResponse))
+        if (SendHttpQuery(_Myself, "cgi-bin/admin/getparam.cgi?" + sName, ref sResponse, null, true) != e_QSR_RESULT.QS_RESULT_OK || string.IsNullOrEmpty(sResponse))
         {
             return "";
         }
@@ -75,7 +75,7 @@ internal partial class Module1
 
     internal static unsafe void LogHttpError(CqhVivotekHttpClient* _Myself, string sWhere, string sMessage, s_DebugEntity* pDebugEntity)
     {
-        LogMessage(string.Format("{0} ({1}:{2}): {3}", sWhere, new string((sbyte*)((nint)_Myself + 8)), ((int*)((nint)_Myself + 4))[0], sMessage));
+        LogMessage(string.Format("{0} ({1}:{2}): {3}", sWhere, new string((sbyte*)((nint)_Myself + 8)), *(int*)((nint)_Myself + 4), sMessage));
     }
 
     internal static unsafe int GetCodecStreamIndex(CqhVivotekHttpClient* _Myself, e_QS_FrameFormat eFrameFormat)

@@ -1193,9 +1193,8 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe int _initatexit_m()
     {
-        bool flag = true;
         int result = 0;
-        if (TryAcquireModuleCookie() == flag)
+        if (TryAcquireModuleCookie())
         {
             // The exit list starts as 128 bytes of 32 four-byte entries, with begin equal to end,
             // and the pointer is stored encoded.
@@ -1211,8 +1210,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static unsafe int _initatexit_app_domain()
     {
-        bool flag = true;
-        if (TryAcquireModuleCookie() == flag)
+        if (TryAcquireModuleCookie())
         {
             IntPtr intPtr = Marshal.AllocHGlobal(128);
             __onexitbegin_app_domain = (void**)_encode_pointer(intPtr.ToPointer());
@@ -1292,7 +1290,7 @@ internal partial class Module1
 
     internal static unsafe int GetHardwareStatus(CqhHardware* _HwBase)
     {
-        return ((int*)((nint)_HwBase + 1140))[0];
+        return *(int*)((nint)_HwBase + 1140);
     }
 
     internal static unsafe void SetMessageResult(CqhHardware.Message* _Myself, e_QSR_RESULT eResult)
@@ -1382,8 +1380,7 @@ internal partial class Module1
     {
         // The same 10-second lock pattern is used here. When the lock times out, the device is not
         // queued and the method returns false.
-        uint num = WaitForSingleObject(*(void**)((nint)_Myself + 32), 10000u);
-        if (num == 0)
+        if (WaitForSingleObject(*(void**)((nint)_Myself + 32), 10000u) == 0)
         {
             EnqueueDevice(_Myself, pDevice);
             SetEvent(*(void**)((nint)_Myself + 32));
@@ -1719,18 +1716,17 @@ internal partial class Module1
         uint num2 = ReadBitstreamBits(pStream, 7u);
         if (num != 0)
         {
-            uint num3 = num2;
-            num2 = ReadBitstreamBits(pStream, num3 * 8);
+            num2 = ReadBitstreamBits(pStream, num2 * 8);
         }
         // A zero count yields null rather than an empty array, so callers must check for null.
         if (num2 == 0)
         {
             return null;
         }
-        byte[] array2 = (array = new byte[(int)num2]);
+        array = new byte[(int)num2];
         for (uint num4 = 0u; num4 < num2; num4++)
         {
-            array2[(int)num4] = (byte)ReadBitstreamBits(pStream, 8u);
+            array[(int)num4] = (byte)ReadBitstreamBits(pStream, 8u);
         }
         return array;
     }
@@ -1786,7 +1782,7 @@ internal partial class Module1
     internal static unsafe void SendPtzCommand(CqhVivotekCamera* _Myself)
     {
         string text = null;
-        string sCommand = null;
+        string sResponse = null;
         text = "cgi-bin/viewer/camctrl.cgi?channel=0";
         // The PTZ action code is stored as 1000 plus an offset, and the switch works on that
         // offset. Code 1019 maps to "auto=stop", which is also the idle value the PTZ loop starts
@@ -1795,19 +1791,19 @@ internal partial class Module1
         {
             case 0:
                 text = string.Concat(text, "&move=left");
-                text = string.Concat(text, string.Format("&speedpan={0}", ConvertPtzSpeed(_Myself, ((uint*)((nint)_Myself + 616))[0])));
+                text = string.Concat(text, string.Format("&speedpan={0}", ConvertPtzSpeed(_Myself, *(uint*)((nint)_Myself + 616))));
                 break;
             case 1:
                 text = string.Concat(text, "&move=right");
-                text = string.Concat(text, string.Format("&speedpan={0}", ConvertPtzSpeed(_Myself, ((uint*)((nint)_Myself + 616))[0])));
+                text = string.Concat(text, string.Format("&speedpan={0}", ConvertPtzSpeed(_Myself, *(uint*)((nint)_Myself + 616))));
                 break;
             case 2:
                 text = string.Concat(text, "&move=up");
-                text = string.Concat(text, string.Format("&speedtilt={0}", ConvertPtzSpeed(_Myself, ((uint*)((nint)_Myself + 616))[0])));
+                text = string.Concat(text, string.Format("&speedtilt={0}", ConvertPtzSpeed(_Myself, *(uint*)((nint)_Myself + 616))));
                 break;
             case 3:
                 text = string.Concat(text, "&move=down");
-                text = string.Concat(text, string.Format("&speedtilt={0}", ConvertPtzSpeed(_Myself, ((uint*)((nint)_Myself + 616))[0])));
+                text = string.Concat(text, string.Format("&speedtilt={0}", ConvertPtzSpeed(_Myself, *(uint*)((nint)_Myself + 616))));
                 break;
             case 8:
                 text = string.Concat(text, "&auto=pan");
@@ -1839,7 +1835,7 @@ internal partial class Module1
             default:
                 return;
         }
-        SendHttpQuery(*(CqhVivotekHttpClient**)((nint)_Myself + 656), text, ref sCommand, *(s_DebugEntity**)((nint)_Myself + 652), true);
+        SendHttpQuery(*(CqhVivotekHttpClient**)((nint)_Myself + 656), text, ref sResponse, *(s_DebugEntity**)((nint)_Myself + 652), true);
     }
 
     internal static unsafe int ConvertPtzSpeed(CqhVivotekCamera* _Myself, uint nSpeed)
@@ -1861,11 +1857,10 @@ internal partial class Module1
         CredentialCache credentialCache = null;
         NetworkCredential cred = null;
         HttpWebResponse result = null;
-        string requestUriString;
-        Uri uri = new Uri(requestUriString = string.Format("Http://{0}:{1}/{2}", new string((sbyte*)((nint)_Myself + 8)), (uint)((int*)((nint)_Myself + 4))[0], sCommand));
+        Uri uri = new Uri(string.Format("Http://{0}:{1}/{2}", new string((sbyte*)((nint)_Myself + 8)), *(uint*)((nint)_Myself + 4), sCommand));
         httpWebRequest = (HttpWebRequest)WebRequest.Create(uri);
         httpWebRequest.Method = "GET";
-        httpWebRequest.Timeout = ((int*)((nint)_Myself + 620))[0];
+        httpWebRequest.Timeout = *(int*)((nint)_Myself + 620);
         httpWebRequest.KeepAlive = true;
         // Credentials are attached only when both the user name and the password are non-empty.
         // The same credential is registered for both Basic and Digest, so the camera's challenge
@@ -1895,12 +1890,10 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool HasHttpCredentials(CqhVivotekHttpClient* _Myself)
     {
-        string text = null;
-        string text2 = null;
-        string text3 = (text = new string((sbyte*)((nint)_Myself + 24)));
-        string text4 = (text2 = new string((sbyte*)((nint)_Myself + 280)));
+        string sUserName = new string((sbyte*)((nint)_Myself + 24));
+        string sPassword = new string((sbyte*)((nint)_Myself + 280));
         // Both strings are read from fixed-size buffers in the client, at offsets 24 and 280.
-        return (byte)((text3 != "" && text4 != "") ? 1 : 0) != 0;
+        return sUserName != "" && sPassword != "";
     }
 
     internal static unsafe e_QSR_RESULT GetCameraIpAddress(CqhVivotekHttpClient* _Myself)
@@ -1922,8 +1915,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsFrameFormatSupported(CqhVivotekHttpClient* _Myself, e_QS_FrameFormat eFrameFormat)
     {
-        int num = GetCodecStreamIndex(_Myself, eFrameFormat);
-        if (num == -1)
+        if (GetCodecStreamIndex(_Myself, eFrameFormat) == -1)
         {
             return false;
         }
@@ -2040,12 +2032,12 @@ internal partial class Module1
         // read. Each lookup is null-checked, so when a member is not found the method leaves the
         // setting unchanged and does not throw.
         assembly = Assembly.GetAssembly(typeof(SettingsSection));
-        if ((object)assembly == null)
+        if (assembly == null)
         {
             return;
         }
         type = assembly.GetType("System.Net.Configuration.SettingsSectionInternal");
-        if (!(type == null))
+        if (type != null)
         {
             array = new object[0];
             obj = type.InvokeMember("Section", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.GetProperty, null, null, array);
@@ -2097,10 +2089,8 @@ internal partial class Module1
         {
             return false;
         }
-        int* num = nWidth;
-        *num = Convert.ToInt32(array[0]);
-        num = nHeight;
-        *num = Convert.ToInt32(array[1]);
+        *nWidth = Convert.ToInt32(array[0]);
+        *nHeight = Convert.ToInt32(array[1]);
         return true;
     }
 
@@ -2150,8 +2140,7 @@ internal partial class Module1
                 IntPtr intPtr = Marshal.StringToHGlobalAnsi(text3);
                 sbyte* ptr = (sbyte*)intPtr.ToPointer();
                 CopyStringToBuffer256((CppImplementationDetails.CharBuffer256*)pStreamDefinitions, ptr);
-                IntPtr intPtr2 = (IntPtr)(void*)ptr;
-                Marshal.FreeHGlobal(intPtr2);
+                Marshal.FreeHGlobal(intPtr);
             }
             else if (text2.Contains("audiotrack="))
             {
@@ -2179,8 +2168,7 @@ internal partial class Module1
                 IntPtr intPtr = Marshal.StringToHGlobalAnsi(text3);
                 sbyte* ptr = (sbyte*)intPtr.ToPointer();
                 CopyStringToBuffer256((CppImplementationDetails.CharBuffer256*)((nint)pStreamDefinitions + 272), ptr);
-                IntPtr intPtr3 = (IntPtr)(void*)ptr;
-                Marshal.FreeHGlobal(intPtr3);
+                Marshal.FreeHGlobal(intPtr);
             }
             else if (text2.Contains("_ttl="))
             {
@@ -2261,7 +2249,7 @@ internal partial class Module1
     {
         // The stream definitions form an array of 532-byte records, starting at the address stored
         // at offset 612. Stream 2 starts at base plus 1064.
-        return (s_VivotekRtspStreamDefinitions*)(nint)(((int*)((nint)_Myself + 612))[0] + iStream * 532);
+        return (s_VivotekRtspStreamDefinitions*)(nint)(*(int*)((nint)_Myself + 612) + iStream * 532);
     }
 
     internal static unsafe string FrameFormatToCodec(CqhVivotekHttpClient* _Myself, e_QS_FrameFormat eFrameFormat)
@@ -2399,8 +2387,7 @@ internal partial class Module1
         {
             char[] separator = new char[1] { 'x' };
             ((int*)pResolution)[0] = Convert.ToInt32(sResolution.Split(separator)[0]);
-            char[] separator2 = new char[1] { 'x' };
-            ((int*)pResolution)[1] = Convert.ToInt32(sResolution.Split(separator2)[1]);
+            ((int*)pResolution)[1] = Convert.ToInt32(sResolution.Split(separator)[1]);
         }
         else if (sResolution == "D1")
         {
@@ -2460,7 +2447,7 @@ internal partial class Module1
 
     internal static unsafe eRTSP_Client_State GetRtspClientState(CqhRTSPClient* _Myself)
     {
-        return (eRTSP_Client_State)((int*)((nint)_Myself + 4384))[0];
+        return (eRTSP_Client_State)(*(int*)((nint)_Myself + 4384));
     }
 
     internal static unsafe void SetMicrophoneRtspClient(CqhVivotekMicrophone* _Myself, CqhRTSPClient* pClient)
@@ -2932,7 +2919,7 @@ internal partial class Module1
         // This receives the embedded event-handler interface, which sits 896 bytes into the camera
         // object, so the camera's base address is found by subtracting 896. The timeout path runs
         // only when more than 500 ticks have passed since the last recorded tick.
-        if ((nint)hEvent == (nint)(*(void**)((nint)_Me - 896 + 1200)))
+        if (hEvent == *(void**)((nint)_Me - 896 + 1200))
         {
             SetEvent(*(void**)((nint)_Me - 896 + 1200));
             if ((ulong)((long)QSR_GetTickCount() - *(long*)((nint)_Me - 896 + 1192)) > 500)
