@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Runtime.InteropServices;
 
 // The camera's HTTP client: its construction and the query the other members go through.
 internal partial class Module1
@@ -54,7 +55,7 @@ internal partial class Module1
         return array.Length == 3 ? array[1] : "";
     }
 
-    internal static unsafe e_QSR_RESULT SendHttpQuery(CqhVivotekHttpClient* _Myself, string sCommand, ref string sResponse, s_DebugEntity* pDebugEntity, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bReadResponse)
+    internal static unsafe e_QSR_RESULT SendHttpQuery(CqhVivotekHttpClient* _Myself, string sCommand, ref string sResponse, s_DebugEntity* pDebugEntity, [MarshalAs(UnmanagedType.U1)] bool bReadResponse)
     {
         // A failed request is logged by SendHttpCommandString and gives a null response.
         HttpWebResponse response = SendHttpCommandString(_Myself, sCommand, pDebugEntity);

@@ -1,3 +1,5 @@
+using System.Runtime.InteropServices;
+
 // std::list support for the device and RTP packet queues, and the queues' construction.
 internal partial class Module1
 {
@@ -73,7 +75,7 @@ internal partial class Module1
         *GetRtpNodeNextLink(last) = node;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
+    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool PostRtpPacketToQueue(RtpPacketQueue* _Myself, CqhRTPPacket* pPacket)
     {
         if (WaitForSingleObject(*(void**)((nint)_Myself + 32), 10000u) != 0)
