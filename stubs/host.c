@@ -188,11 +188,11 @@ int RegisterEventHandler(void *hardware, void *handler, void *event, int priorit
     if (i < 16) {
         registrations[i] = (registration){ handler, event };
         registered++;
-    }
-    if (i < 16 && !loop_running) {
-        pthread_t thread;
-        loop_running = pthread_create(&thread, NULL, event_loop, NULL) == 0;
-        pthread_detach(thread);
+        if (!loop_running) {
+            pthread_t thread;
+            loop_running = pthread_create(&thread, NULL, event_loop, NULL) == 0;
+            pthread_detach(thread);
+        }
     }
     pthread_mutex_unlock(&loop_lock);
     record("RegisterEventHandler");
